@@ -9,13 +9,13 @@ using System.Security;
 namespace System.Diagnostics.Contracts {
     internal static class __ContractsRuntime {
         internal static void ReportFailure(System.Diagnostics.Contracts.ContractFailureKind kind, System.String msg, System.String conditionTxt, System.Exception inner) {
-            System.String str = System.Diagnostics.Contracts.Internal.ContractHelper.RaiseContractFailedEvent(kind, msg, conditionTxt, inner);
+            System.String failureMessage = System.Diagnostics.Contracts.Internal.ContractHelper.RaiseContractFailedEvent(kind, msg, conditionTxt, inner);
 
             // RaiseContractFailedEvent returns null when a handler has marked the failure handled,
             // and then nothing is thrown. Otherwise it returns the full failure text, which
             // becomes the exception message.
-            if (str != null)
-                TriggerFailure(kind, str, msg, conditionTxt, inner);
+            if (failureMessage != null)
+                TriggerFailure(kind, failureMessage, msg, conditionTxt, inner);
         }
 
         /// <summary>
